@@ -127,7 +127,7 @@ namespace Welsatia.ShellIcons.IconGen
 				extension = extension.Substring(1);
 			}
 
-			string path = string.Format("{0}\\{1}_{2}.bmp", basePath, extension, (large ? "large" : "small"));
+			string path = Path.Combine(basePath, string.Format("{0}_{1}.bmp", extension, (large ? "large" : "small")));
 
 			bmp.Save(path);
 		}
@@ -142,9 +142,7 @@ namespace Welsatia.ShellIcons.IconGen
 
                 while ((line = sr.ReadLine()) != null)
                 {
-                    // A line of only whitespace passes this check and is added as an empty string
-                    // after Trim.
-                    if (!string.IsNullOrEmpty(line))
+                    if (!string.IsNullOrWhiteSpace(line))
                     {
                         extensions.Add(line.Trim());
                     }
