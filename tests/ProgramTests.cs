@@ -6,9 +6,17 @@ using Xunit;
 namespace Welsatia.ShellIcons.IconGen.Tests
 {
 	// One class, so that no two tests swap Console's error writer at the same time.
-	public class ProgramTests
+	public class ProgramTests : IDisposable
 	{
 		string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+		public void Dispose()
+		{
+			if (Directory.Exists(dir))
+			{
+				Directory.Delete(dir, true);
+			}
+		}
 
 		string Run(params string[] args)
 		{
