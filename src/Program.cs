@@ -119,8 +119,6 @@ namespace Welsatia.ShellIcons.IconGen
 
 		public static void SaveIcon(string basePath, string extension, IconContainer icon, bool large)
 		{
-			System.Drawing.Bitmap bmp = icon.Icon.ToBitmap();
-
 			// Only one leading dot is stripped, so "txt" and ".txt" give the same file name.
 			if (extension.StartsWith("."))
 			{
@@ -129,7 +127,10 @@ namespace Welsatia.ShellIcons.IconGen
 
 			string path = Path.Combine(basePath, string.Format("{0}_{1}.bmp", extension, (large ? "large" : "small")));
 
-			bmp.Save(path);
+			using (System.Drawing.Bitmap bmp = icon.Icon.ToBitmap())
+			{
+				bmp.Save(path, System.Drawing.Imaging.ImageFormat.Bmp);
+			}
 		}
 
 		public static List<string> GetExtensionsFromFile(string path)

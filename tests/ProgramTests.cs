@@ -36,6 +36,7 @@ namespace Welsatia.ShellIcons.IconGen.Tests
 				using (Bitmap bmp = new Bitmap(file))
 				{
 					Assert.Equal(size, bmp.Width);
+					Assert.Equal(System.Drawing.Imaging.ImageFormat.Bmp, bmp.RawFormat);
 				}
 			}
 		}
